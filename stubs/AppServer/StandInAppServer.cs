@@ -55,6 +55,11 @@ namespace AppServer
             Console.WriteLine( line );
         }
 
+        static string First( object[] items )
+        {
+            return items != null && items.Length > 0 ? items[0] as string : null;
+        }
+
         static List<byte[]> PacketsOf( string provider )
         {
             List<byte[]> list;
@@ -63,7 +68,7 @@ namespace AppServer
 
         public int ProgramLogin( object[] pDataIN, out object[] pDataOUT, out string pStError )
         {
-            string user = pDataIN != null && pDataIN.Length > 0 ? pDataIN[0] as string : null;
+            string user = First( pDataIN );
             Log( "ProgramLogin", user );
             if (string.IsNullOrEmpty( user ))
             {
@@ -91,7 +96,7 @@ namespace AppServer
 
         public object AS_GetRecords( string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData )
         {
-            Log( "AS_GetRecords", ProviderName, Count );
+            Log( "AS_GetRecords", ProviderName, Count, Params.Length );
             List<byte[]> found;
             lock (sync)
             {
@@ -174,7 +179,7 @@ namespace AppServer
 
         public int EjecutarSQL( object[] pDataIN, out object[] pDataOUT, out string pStError )
         {
-            string statement = pDataIN != null && pDataIN.Length > 0 ? pDataIN[0] as string : null;
+            string statement = First( pDataIN );
             Log( "EjecutarSQL", statement );
             if (string.IsNullOrEmpty( statement ))
             {
