@@ -59,8 +59,13 @@ namespace AppServerBridge
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call builds a new channel and replaces the field. The two values are kept so
-            // InicializaServer can rebuild the same endpoint.
+            // Each call aborts the previous channel, which may be faulted, then builds a new one and
+            // replaces the field. The two values are kept so InicializaServer can rebuild the same
+            // endpoint.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IAppServerService>( valueA, valueB ).Channel;
         }
         public object AS_ApplyUpdates( string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData )

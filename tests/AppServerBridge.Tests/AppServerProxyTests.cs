@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using System.Text;
 using AppServer;
 using AppServerBridge;
@@ -196,6 +198,7 @@ namespace AppServerBridge.Tests
         {
             Apply( "Again", Bytes( "kept" ) );
             int logins = StandInAppServer.Calls.Count( c => c == "ProgramLogin ana" );
+            IClientChannel previous = (IClientChannel)typeof( AppServerProxy ).GetField( "com", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( proxy );
 
             server.Restart();
             int recsOut;
@@ -204,6 +207,8 @@ namespace AppServerBridge.Tests
 
             Assert.Equal( Bytes( "kept" ), records );
             Assert.Equal( logins + 1, StandInAppServer.Calls.Count( c => c == "ProgramLogin ana" ) );
+            // The channel that the relogin replaced is released, not left open.
+            Assert.Equal( CommunicationState.Closed, previous.State );
         }
     }
 }
