@@ -26,8 +26,8 @@ namespace AppServerBridge
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// COM activation requires a public parameterless constructor. No channel exists until
@@ -44,7 +44,7 @@ namespace AppServerBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver( g_valueA, g_valueB );
+            Set_Appserver( g_host, g_port );
             if (ProgramLogin( g_data_in, out g_data_out, out g_Txterror ) == 1)
             {
                 throw new COMException( g_Txterror );
@@ -55,10 +55,10 @@ namespace AppServerBridge
 
         #region IAppServerProxy
 
-        public void Set_Appserver( string valueA, string valueB )
+        public void Set_Appserver( string host, string port )
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Each call aborts the previous channel, which may be faulted, then builds a new one and
             // replaces the field. The two values are kept so InicializaServer can rebuild the same
             // endpoint.
@@ -66,7 +66,7 @@ namespace AppServerBridge
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IAppServerService>( valueA, valueB ).Channel;
+            com = new ServiceWrapper<IAppServerService>( host, port ).Channel;
         }
         public object AS_ApplyUpdates( string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData )
         {
