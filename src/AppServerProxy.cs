@@ -17,7 +17,7 @@ namespace AppServerBridge
 
     public class AppServerProxy : IAppServerProxy, IAppServer, IDisposable
     {
-        IAppServerService com;
+        IAppServerService channel;
         /// <summary>
         /// This fixed text replaces the exception message whenever a timeout or communication
         /// failure is reported instead of retried.
@@ -62,11 +62,11 @@ namespace AppServerBridge
             // Each call aborts the previous channel, which may be faulted, then builds a new one and
             // replaces the field. The two values are kept so InicializaServer can rebuild the same
             // endpoint.
-            if (com != null)
+            if (channel != null)
             {
-                ((IClientChannel)com).Abort();
+                ((IClientChannel)channel).Abort();
             }
-            com = new ServiceWrapper<IAppServerService>( host, port ).Channel;
+            channel = new ServiceWrapper<IAppServerService>( host, port ).Channel;
         }
         public object AS_ApplyUpdates( string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData )
         {
@@ -76,7 +76,7 @@ namespace AppServerBridge
             // instead of being reported.
             try
             {
-                retObj = com.AS_ApplyUpdates( ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
+                retObj = channel.AS_ApplyUpdates( ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
 
                 // A null result is returned as DBNull so the COM caller receives a Null variant.
                 if (retObj == null)
@@ -101,7 +101,7 @@ namespace AppServerBridge
                 // reaches the caller unwrapped.
                 InicializaServer();
 
-                object obj = com.AS_ApplyUpdates( ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
+                object obj = channel.AS_ApplyUpdates( ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
 
                 if (obj == null)
                 {
@@ -118,7 +118,7 @@ namespace AppServerBridge
             {
                 InicializaServer();
 
-                object obj = com.AS_ApplyUpdates( ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
+                object obj = channel.AS_ApplyUpdates( ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
 
                 if (obj == null)
                 {
@@ -160,7 +160,7 @@ namespace AppServerBridge
 
             try
             {
-                tempObj = com.AS_GetRecords( ProviderName, Count, out RecsOut, Options, CommandText, ref dataObj, ref OwnerData );
+                tempObj = channel.AS_GetRecords( ProviderName, Count, out RecsOut, Options, CommandText, ref dataObj, ref OwnerData );
                 // Params is reset to an empty string after every successful call, so the caller
                 // never receives the array the service returned by reference.
                 Params = "";
@@ -175,7 +175,7 @@ namespace AppServerBridge
             {
                 InicializaServer();
 
-                tempObj = com.AS_GetRecords( ProviderName, Count, out RecsOut, Options, CommandText, ref dataObj, ref OwnerData );
+                tempObj = channel.AS_GetRecords( ProviderName, Count, out RecsOut, Options, CommandText, ref dataObj, ref OwnerData );
                 Params = "";
 
                 return tempObj;
@@ -184,7 +184,7 @@ namespace AppServerBridge
             {
                 InicializaServer();
 
-                tempObj = com.AS_GetRecords( ProviderName, Count, out RecsOut, Options, CommandText, ref dataObj, ref OwnerData );
+                tempObj = channel.AS_GetRecords( ProviderName, Count, out RecsOut, Options, CommandText, ref dataObj, ref OwnerData );
                 Params = "";
 
                 return tempObj;
@@ -214,7 +214,7 @@ namespace AppServerBridge
 
             try
             {
-                return com.AS_DataRequest( ProviderName, dataObj );
+                return channel.AS_DataRequest( ProviderName, dataObj );
             }
             catch (FaultException e)
             {
@@ -225,7 +225,7 @@ namespace AppServerBridge
                 // Only communication failures are retried here. Timeouts are reported at once with
                 // the inactivity message.
                 InicializaServer();
-                return com.AS_DataRequest( ProviderName, dataObj );
+                return channel.AS_DataRequest( ProviderName, dataObj );
             }
             catch (TimeoutException e)
             {
@@ -244,7 +244,7 @@ namespace AppServerBridge
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (FaultException e)
             {
@@ -253,7 +253,7 @@ namespace AppServerBridge
             catch (CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (TimeoutException e)
             {
@@ -270,7 +270,7 @@ namespace AppServerBridge
         {
             try
             {
-                return com.AS_GetParams( ProviderName, ref OwnerData );
+                return channel.AS_GetParams( ProviderName, ref OwnerData );
             }
             catch (FaultException e)
             {
@@ -279,7 +279,7 @@ namespace AppServerBridge
             catch (CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_GetParams( ProviderName, ref OwnerData );
+                return channel.AS_GetParams( ProviderName, ref OwnerData );
             }
             catch (TimeoutException e)
             {
@@ -295,7 +295,7 @@ namespace AppServerBridge
         {
             try
             {
-                return com.AS_RowRequest( ProviderName, Row, RequestType, ref OwnerData );
+                return channel.AS_RowRequest( ProviderName, Row, RequestType, ref OwnerData );
             }
             catch (FaultException e)
             {
@@ -304,7 +304,7 @@ namespace AppServerBridge
             catch (CommunicationException e)
             {
                 InicializaServer();
-                return com.AS_RowRequest( ProviderName, Row, RequestType, ref OwnerData );
+                return channel.AS_RowRequest( ProviderName, Row, RequestType, ref OwnerData );
             }
             catch (TimeoutException e)
             {
@@ -320,7 +320,7 @@ namespace AppServerBridge
         {
             try
             {
-                com.AS_Execute( ProviderName, CommandText, ref Params, ref OwnerData );
+                channel.AS_Execute( ProviderName, CommandText, ref Params, ref OwnerData );
 
             }
             catch (FaultException e)
@@ -354,7 +354,7 @@ namespace AppServerBridge
                 object[] pData_In = (object[])p_data_in;
                 object[] temp;
 
-                int retInt = com.ProgramLogin( pData_In, out temp, out p_txtError );
+                int retInt = channel.ProgramLogin( pData_In, out temp, out p_txtError );
                 p_data_out = (object)temp;
 
                 return retInt;
@@ -404,7 +404,7 @@ namespace AppServerBridge
             try
             {
                 object[] temp;
-                int retInt = com.Generic( DataIN, out temp );
+                int retInt = channel.Generic( DataIN, out temp );
                 pDataOUT = temp;
 
                 return retInt;
@@ -433,7 +433,7 @@ namespace AppServerBridge
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -457,7 +457,7 @@ namespace AppServerBridge
         {
             try
             {
-                com.ActualizarSalidas( pStCodProg );
+                channel.ActualizarSalidas( pStCodProg );
             }
             catch (FaultException e)
             {
@@ -485,7 +485,7 @@ namespace AppServerBridge
                 object[] arrPrograma = (object[])pArrPrograma;
 
                 object[] temp;
-                com.BuscarPathProgramaArreglo( arrPrograma, pStParams, pStTipUsua, pStCodUsua, out temp );
+                channel.BuscarPathProgramaArreglo( arrPrograma, pStParams, pStTipUsua, pStCodUsua, out temp );
                 pDataOUT = temp;
             }
             catch (FaultException e)
@@ -511,7 +511,7 @@ namespace AppServerBridge
             {
                 object[] DataIn = (object[])pDataIN;
 
-                int retInt = com.GenerarRMT( DataIn );
+                int retInt = channel.GenerarRMT( DataIn );
 
                 return retInt;
             }
@@ -538,7 +538,7 @@ namespace AppServerBridge
             {
                 object[] DataIn = (object[])pDataIN;
 
-                com.AsignaEmpresa( DataIn );
+                channel.AsignaEmpresa( DataIn );
             }
             catch (FaultException e)
             {
@@ -569,7 +569,7 @@ namespace AppServerBridge
                 object[] DataIn = (object[])pDataIN;
                 object[] temp;
 
-                int retInt = com.EjecutarSQL( DataIn, out temp, out pStError );
+                int retInt = channel.EjecutarSQL( DataIn, out temp, out pStError );
                 pDataOUT = temp;
 
                 return retInt;
@@ -584,7 +584,7 @@ namespace AppServerBridge
                 object[] DataIn = (object[])pDataIN;
                 object[] temp;
 
-                int retInt = com.EjecutarSQL( DataIn, out temp, out pStError );
+                int retInt = channel.EjecutarSQL( DataIn, out temp, out pStError );
                 pDataOUT = temp;
 
                 return retInt;
@@ -595,7 +595,7 @@ namespace AppServerBridge
                 object[] DataIn = (object[])pDataIN;
                 object[] temp;
 
-                int retInt = com.EjecutarSQL( DataIn, out temp, out pStError );
+                int retInt = channel.EjecutarSQL( DataIn, out temp, out pStError );
                 pDataOUT = temp;
 
                 return retInt;
@@ -625,15 +625,15 @@ namespace AppServerBridge
         /// </summary>
         public void Dispose()
         {
-            if (com != null)
+            if (channel != null)
             {
-                if (((IClientChannel)com).State == CommunicationState.Faulted)
+                if (((IClientChannel)channel).State == CommunicationState.Faulted)
                 {
-                    ((IClientChannel)com).Abort();
+                    ((IClientChannel)channel).Abort();
                     return;
                 }
 
-                ((IClientChannel)com).Close();
+                ((IClientChannel)channel).Close();
             }
         }
 

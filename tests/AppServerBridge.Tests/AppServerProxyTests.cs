@@ -198,7 +198,7 @@ namespace AppServerBridge.Tests
         {
             Apply( "Again", Bytes( "kept" ) );
             int logins = StandInAppServer.Calls.Count( c => c == "ProgramLogin ana" );
-            IClientChannel previous = (IClientChannel)typeof( AppServerProxy ).GetField( "com", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( proxy );
+            IClientChannel previous = (IClientChannel)typeof( AppServerProxy ).GetField( "channel", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( proxy );
 
             server.Restart();
             int recsOut;
