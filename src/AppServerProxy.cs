@@ -355,7 +355,7 @@ namespace AppServerBridge
                 object[] temp;
 
                 int retInt = channel.ProgramLogin( pData_In, out temp, out p_txtError );
-                p_data_out = (object)temp;
+                p_data_out = temp;
 
                 return retInt;
             }
@@ -368,13 +368,13 @@ namespace AppServerBridge
                 // Communication and timeout failures return 0, not 1, with the message in
                 // p_txtError. As a result, InicializaServer does not throw for them, and the retry
                 // that follows runs on the new channel.
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
             }
             catch (TimeoutException e)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
             }
@@ -511,9 +511,7 @@ namespace AppServerBridge
             {
                 object[] DataIn = (object[])pDataIN;
 
-                int retInt = channel.GenerarRMT( DataIn );
-
-                return retInt;
+                return channel.GenerarRMT( DataIn );
             }
             catch (FaultException e)
             {
